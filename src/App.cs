@@ -1,5 +1,6 @@
 using NorsaTra.FloorGenerator.Plugin.Actions;
 using NorsaTra.FloorGenerator.Plugin.RevitCommands;
+using NorsaTra.FloorGenerator.Plugin.ViewModels;
 using NorsaTra.FloorGenerator.Plugin.Views;
 
 using Autodesk.Revit.UI;
@@ -32,6 +33,15 @@ namespace NorsaTra.FloorGenerator.Plugin
         {
             // The type registered for IWindow must also derive from Window, or this cast throws.
             return (Window)Container.Resolve<IWindow>();
+        }
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // One MainWindow is shared by the shell, DeckSpecAction and DeckViewModel.
+            containerRegistry.RegisterSingleton<IWindow, MainWindow>();
+            containerRegistry.Register<IAction, DeckSpecAction>();
+            containerRegistry.RegisterForNavigation<DeckView, DeckViewModel>();
+            containerRegistry.RegisterDialog<ConfirmationDialog, ConfirmationDialogViewModel>();
+            containerRegistry.RegisterDialogWindow<DialogWindow>();
         }
         protected override void OnInitialized()
         {
