@@ -90,7 +90,9 @@ namespace Prism.DryIoc
 
         protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
 
-        protected abstract DependencyObject CreateShell();
+        // Virtual, not abstract: on .NET 10, where WindowsBase has no DependencyObject, App's override
+        // can't be matched, and an abstract slot would keep App (and App.AssemblyDirectory) from loading.
+        protected virtual DependencyObject CreateShell() => null;
 
         protected virtual void OnInitialized() { }
     }
@@ -126,7 +128,7 @@ namespace Prism.Regions
 
     public class NavigationContext
     {
-        public NavigationParameters Parameters { get; internal set; }
+        public NavigationParameters Parameters { get; set; }
     }
 
     public interface INavigationAware
