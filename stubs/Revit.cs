@@ -208,7 +208,7 @@ namespace Autodesk.Revit.DB
 
     public class ElementType : Element
     {
-        public ElementType(Document document, string name, Category category = null) : base(document, name, category) { }
+        protected ElementType(Document document, string name, Category category = null) : base(document, name, category) { }
 
         /// <summary>Refuses a name that a type of the same class already has, as Revit does.</summary>
         public ElementType Duplicate(string name)
@@ -256,7 +256,7 @@ namespace Autodesk.Revit.DB
 
     public class View : Element
     {
-        public View(Document document, string name) : base(document, name) { }
+        protected View(Document document, string name) : base(document, name) { }
     }
 
     public class ViewDrafting : View
