@@ -44,7 +44,7 @@ namespace NorsaTra.FloorGenerator.Plugin
                 {
                     MainInstruction = "Error Initializing Contoso",
                     MainContent = sb.ToString(),
-                    FooterText = $"<a href=\"mailto:developer@company.example?subject=Contoso_FloorGen_{ver}&body={sb}\">" +
+                    FooterText = $"<a href=\"mailto:developer@company.example?subject=Contoso_FloorGen_{ver}&body={Uri.EscapeDataString(sb.ToString())}\">" +
                     $"Click here to send details to Developer</a>"
                 };
                 t.Show();
