@@ -41,16 +41,14 @@ namespace NorsaTra.FloorGenerator.Plugin.Models
         public void LoadIntoModel(Document doc, Deck deck)
         {
             var floorProfile = deck.LoadIntoModel(doc);
-            var profileThickness = DeckThickness;
 
             if (FloorType == null)
             {
                 var col = new RevitCollectors(doc);
-                var newName = Name;
                 // New types are duplicates of the first floor type found, so the model needs at
                 // least one; if the duplicate is not a FloorType nothing else happens.
-                var floorTypeId = col.GetFloorTypes().First().FloorType.Duplicate(newName);
-                if (floorTypeId is FloorType newFloorType)
+                var duplicatedType = col.GetFloorTypes().First().FloorType.Duplicate(Name);
+                if (duplicatedType is FloorType newFloorType)
                 {
                     var layers = new List<CompoundStructureLayer>();
                     var surfaceThickness = 0.0;
@@ -61,15 +59,15 @@ namespace NorsaTra.FloorGenerator.Plugin.Models
                     {
                         layers.Add(new CompoundStructureLayer(Thickness, MaterialFunctionAssignment.Structure,
                             ElementId.InvalidElementId));
-                        if (Thickness < profileThickness)
+                        if (Thickness < DeckThickness)
                         {
-                            surfaceThickness = profileThickness;
+                            surfaceThickness = DeckThickness;
                             deckEmbeddingType = StructDeckEmbeddingType.Standalone;
                         }
                     }
                     else
                     {
-                        surfaceThickness = profileThickness;
+                        surfaceThickness = DeckThickness;
                         deckEmbeddingType = StructDeckEmbeddingType.Standalone;
                     }
 
@@ -147,14 +145,14 @@ namespace NorsaTra.FloorGenerator.Plugin.Models
 
                 // Inserting before the bottom shell layers keeps the deck in the core, for example
                 // five layers with two bottom shells insert at index 3.
-                layers.Insert(layers.Count - (bottomCount), surfaceFormLayer);
+                layers.Insert(layers.Count - bottomCount, surfaceFormLayer);
 
                 if (deck.IsFlatProfile())
                 {
                     var flat = AddFlatLayer(doc, deck);
                     // Count now includes the deck, so the flat layer goes directly after it and
                     // still ahead of the bottom shells.
-                    layers.Insert(layers.Count - (bottomCount), flat);
+                    layers.Insert(layers.Count - bottomCount, flat);
                 }
 
                 compoundStructure.SetLayers(layers);
