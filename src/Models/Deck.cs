@@ -165,15 +165,15 @@ namespace NorsaTra.FloorGenerator.Plugin.Models
 
         private ElementId Load(Document doc, string familyName)
         {
-            var profilefilePath = Path.Combine(App.AssemblyDirectory, "Profiles", familyName);
-            if (!File.Exists(profilefilePath))
+            var profileFilePath = Path.Combine(App.AssemblyDirectory, "Profiles", familyName);
+            if (!File.Exists(profileFilePath))
             {
-                throw new FileNotFoundException($"Profile can't be found at path {profilefilePath}");
+                throw new FileNotFoundException($"Profile can't be found at path {profileFilePath}");
             }
 
             // When the family is already loaded, LoadFamily can leave deckFamily null, so the
             // loaded family is then looked up by file name without extension.
-            doc.LoadFamily(profilefilePath, new ReloadFamilyLoadOptions(), out var deckFamily);
+            doc.LoadFamily(profileFilePath, new ReloadFamilyLoadOptions(), out var deckFamily);
 
             deckFamily ??= new RevitCollectors(doc).GetProfileFamily(Path.GetFileNameWithoutExtension(familyName));
             if (deckFamily == null)
@@ -207,8 +207,8 @@ namespace NorsaTra.FloorGenerator.Plugin.Models
         private static string GetUniqueName(Document doc, string baseName)
         {
             var collectors = new RevitCollectors(doc);
-            var existingName = collectors.GetDraftingView(baseName);
-            if (existingName == null)
+            var existingView = collectors.GetDraftingView(baseName);
+            if (existingView == null)
             {
                 return baseName;
             }
@@ -219,8 +219,8 @@ namespace NorsaTra.FloorGenerator.Plugin.Models
             {
                 // Counting starts at 1 and rises until a name is free.
                 newName = $"{baseName} ({++existingNameCount})";
-                existingName = collectors.GetDraftingView(newName);
-            } while (existingName != null);
+                existingView = collectors.GetDraftingView(newName);
+            } while (existingView != null);
 
             return newName;
         }
