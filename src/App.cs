@@ -53,10 +53,9 @@ namespace NorsaTra.FloorGenerator.Plugin
             RibbonPanel panel = application.CreateRibbonPanel("Contoso");
 
             var asm = Assembly.GetExecutingAssembly();
-            var location = asm.Location;
             // Revit finds the command by its full type name in the assembly at this path, so
             // renaming or moving FloorGenCommand breaks the button.
-            var bt = new PushButtonData("cmdFloorGen", "Floor", location, typeof(FloorGenCommand).FullName);
+            var bt = new PushButtonData("cmdFloorGen", "Floor", asm.Location, typeof(FloorGenCommand).FullName);
 
             var pb = panel.AddItem(bt) as PushButton;
             if (pb != null)

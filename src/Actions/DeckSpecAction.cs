@@ -64,9 +64,8 @@ namespace NorsaTra.FloorGenerator.Plugin.Actions
 
                 // show the window
                 var mw = (System.Windows.Window) _mainWindow;
-                var currentProcess = Process.GetCurrentProcess();
                 // Owning the dialog by the host's main window keeps it modal over that window.
-                new System.Windows.Interop.WindowInteropHelper(mw).Owner = currentProcess.MainWindowHandle;
+                new System.Windows.Interop.WindowInteropHelper(mw).Owner = Process.GetCurrentProcess().MainWindowHandle;
                 mw.ShowDialog();
 
                 // Nothing is changed unless the dialog closed with IsOk set.
